@@ -64,8 +64,12 @@ namespace KNmShodoBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the current channel. Every later call, including retries, uses this one.
+            // Replaces the current channel, then aborts the one it held. Every later call,
+            // including retries, uses the new one.
+            IClientChannel replaced = (IClientChannel)com;
             com = new ServiceWrapper<ServiceReference.IKNmShodoWCF>(valueA, valueB).Channel;
+            if (replaced != null)
+                replaced.Abort();
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
