@@ -633,7 +633,19 @@ namespace KNmShodoBD
                 }
                 else
                 {
-                    ((IClientChannel)com).Close();
+                    // Close fails when the server cannot be reached; the channel is aborted then.
+                    try
+                    {
+                        ((IClientChannel)com).Close();
+                    }
+                    catch (CommunicationException)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
+                    catch (TimeoutException)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
                 }
             }
             
