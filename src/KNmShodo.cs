@@ -86,18 +86,18 @@ namespace KNmShodoBD
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object temp_var_455;
+            object resultado;
            
             try
             {
-                temp_var_455 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
                 // A null result would reach COM as an Empty variant. DBNull.Value reaches it as
                 // Null.
-                if (temp_var_455 == null)
+                if (resultado == null)
                     return DBNull.Value;
                 else
-                    return temp_var_455;
+                    return resultado;
             }
             catch (FaultException Ex)
             {
@@ -108,24 +108,24 @@ namespace KNmShodoBD
             catch (CommunicationException Ex)
             {
                 InicializaServer();
-                temp_var_455 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (temp_var_455 == null)
+                if (resultado == null)
                     return DBNull.Value;
                 else
-                    return temp_var_455;
+                    return resultado;
             }
             catch (TimeoutException Ex)
             {
                 // TimeoutException does not derive from CommunicationException, so it needs its
                 // own catch to get the same retry.
                 InicializaServer();
-                temp_var_455 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (temp_var_455 == null)
+                if (resultado == null)
                     return DBNull.Value;
                 else
-                    return temp_var_455;
+                    return resultado;
             }
             catch (Exception ex)
             {
@@ -163,15 +163,15 @@ namespace KNmShodoBD
                 parametros = new object[1];
                 parametros[0] = Params;
             }
-            object tempVar;
+            object resultado;
 
             try
             {
-                tempVar = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
+                resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
                 // The service's updated parameter array is not handed back. The client always
                 // receives an empty string in Params.
                 Params = "";
-                return tempVar;
+                return resultado;
             }
             catch (FaultException Ex)
             {
@@ -180,16 +180,16 @@ namespace KNmShodoBD
             catch (CommunicationException Ex)
             {
                 InicializaServer();
-                tempVar = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
+                resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
                 Params = "";
-                return tempVar;
+                return resultado;
             }
             catch (TimeoutException Ex)
             {
                 InicializaServer();
-                tempVar = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
+                resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
                 Params = "";
-                return tempVar;
+                return resultado;
             }
             catch (Exception ex)
             {
