@@ -521,9 +521,7 @@ namespace KNmShodoBD
                 // As in BuscarPathProgramaArreglo, a wrong argument type surfaces as a
                 // COMException.
                 object[] parametro = (object[])pDataIN;
-                int salida;
-                salida = com.GenerarRMT(parametro);
-                return salida;
+                return com.GenerarRMT(parametro);
                 
             }
             catch (FaultException Ex)
