@@ -386,7 +386,7 @@ namespace KNmShodoBD
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
 		}
-        #region MetodosNoPubliscados
+        #region MétodosNoPublicados
 		/// <summary>
 		/// Same input rule as AS_DataRequest: an object array or DBNull, with the cast outside the
 		/// try. No failure is retried.
